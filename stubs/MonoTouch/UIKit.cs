@@ -42,10 +42,10 @@ namespace MonoTouch.UIKit
 				var taps = new Dictionary<string, Action> ();
 				Console.WriteLine ("----");
 				SharedApplication.KeyWindow.RootViewController.Show (taps);
-				line = Console.ReadLine ();
+				line = Console.ReadLine ()?.Trim ();
 				if (line != null)
-					SharedApplication.Execute (line.Trim (), taps);
-			} while (line != null && line.Trim () != "quit");
+					SharedApplication.Execute (line, taps);
+			} while (line != null && line != "quit");
 			SynchronizationContext.SetSynchronizationContext (previous);
 		}
 
