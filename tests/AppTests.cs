@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -13,8 +14,6 @@ namespace LongDriveiOS.Tests
 {
 	public class AppTests
 	{
-		static readonly string[] SignIn = { "tap Login w/ Twitter", "tab Your Drive" };
-
 		// Starts the app through its entry point, types the commands, and returns all it printed.
 		static string Run (params string[] commands)
 		{
@@ -30,6 +29,12 @@ namespace LongDriveiOS.Tests
 				Console.SetOut (output);
 			}
 			return printed.ToString ();
+		}
+
+		// The same, after signing in and opening the "Your Drive" tab.
+		static string RunSignedIn (params string[] commands)
+		{
+			return Run (new [] { "tap Login w/ Twitter", "tab Your Drive" }.Concat (commands).ToArray ());
 		}
 
 		// Each screen that the host printed, as its lines.
@@ -83,7 +88,7 @@ namespace LongDriveiOS.Tests
 		public void TwoTapsRecordADrive ()
 		{
 			var before = DateTime.UtcNow;
-			var output = Run (SignIn.Concat (new [] { "location 51.5 -0.1", "tap Your Drive", "location 51.5018 -0.1", "tap Your Second Shot" }).ToArray ());
+			var output = RunSignedIn ("location 51.5 -0.1", "tap Your Drive", "location 51.5018 -0.1", "tap Your Second Shot");
 			Assert.Contains ("alert: Drive | Your drive has been recorded | [Ok]", output);
 			Assert.Contains ("[Your Second Shot] (disabled)", LastScreen (output));
 			var drive = Assert.Single (StoredDrives ());
@@ -98,11 +103,11 @@ namespace LongDriveiOS.Tests
 		[Fact]
 		public void AFailedLookupEnablesTheTappedButtonAgain ()
 		{
-			var screen = LastScreen (Run (SignIn.Concat (new [] { "location off", "tap Your Drive" }).ToArray ()));
+			var screen = LastScreen (RunSignedIn ("location off", "tap Your Drive"));
 			Assert.Contains ("[Your Drive]", screen);
 			Assert.Contains ("[Your Second Shot] (disabled)", screen);
 
-			var output = Run (SignIn.Concat (new [] { "location 51.5 -0.1", "tap Your Drive", "location off", "tap Your Second Shot" }).ToArray ());
+			var output = RunSignedIn ("location 51.5 -0.1", "tap Your Drive", "location off", "tap Your Second Shot");
 			Assert.Contains ("[Your Second Shot]", LastScreen (output));
 			Assert.DoesNotContain ("alert:", output);
 			Assert.Empty (StoredDrives ());
@@ -118,10 +123,11 @@ namespace LongDriveiOS.Tests
 		[Fact]
 		public void TheScoreboardShowsTheLongestDrivesFirstTwentyAPage ()
 		{
-			var commands = SignIn.ToList ();
+			var commands = new List<string> ();
 			for (int i = 1; i <= 21; i++)
 				commands.AddRange (new [] { "location 51.5 -0.1", "tap Your Drive", $"location 51.5{i:D3} -0.1", "tap Your Second Shot" });
-			var screens = Screens (Run (commands.Concat (new [] { "tab Dashboard", "tap Next >", "tap < Previous", "tap < Previous", "tap Next >" }).ToArray ()));
+			commands.AddRange (new [] { "tab Dashboard", "tap Next >", "tap < Previous", "tap < Previous", "tap Next >" });
+			var screens = Screens (RunSignedIn (commands.ToArray ()));
 			var pages = screens.Skip (screens.Length - 5).Select (screen => screen.Where (line => line.Contains (" yards | ")).ToArray ()).ToArray ();
 			var first = pages [0];
 			Assert.Equal (20, first.Length);
