@@ -90,6 +90,10 @@ namespace LongDriveiOS
 
 		async void next_Clicked (object sender, EventArgs e)
 		{
+			// A page that is not full is the last one.
+			if (listedDrives.Count < PageSize) {
+				return;
+			}
 			startingPoint = startingPoint + PageSize;
 			await DisplayDriveInfo ();
 		}

@@ -75,9 +75,9 @@ namespace LongDriveiOS
                 await geoLocator.GetPositionAsync(30000)
                         .ContinueWith((t) => { second = t.Result; }, TaskScheduler.FromCurrentSynchronizationContext());
 
-                // PostDrive is async void and not awaited, so the confirmation shows before the
-                // insert finishes, and insert failures are only logged there.
-                PostDrive();
+                // The confirmation shows only once the insert has succeeded; a failed insert
+                // reaches the catch below, so the ball position can be sent again.
+                await PostDrive();
 
                 var alert = new UIAlertView("Drive", "Your drive has been recorded", null, "Ok",null);
                 alert.Show();
@@ -110,7 +110,7 @@ namespace LongDriveiOS
             }
         }
 
-        async void PostDrive() {
+        async Task PostDrive() {
             var drive = new Support.Drive();
             drive.StartingLat = first.Latitude;
             drive.StartingLon = first.Longitude;
@@ -127,6 +127,7 @@ namespace LongDriveiOS
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
 

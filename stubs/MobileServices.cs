@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using MonoTouch.UIKit;
 
@@ -17,6 +18,9 @@ namespace Microsoft.WindowsAzure.MobileServices
 		public MobileServiceClient (string applicationUrl, string applicationKey)
 		{
 		}
+
+		// Set by the text host's `network off`: the service can't be reached.
+		internal static bool Offline;
 
 		public MobileServiceUser CurrentUser { get; set; }
 
@@ -35,6 +39,8 @@ namespace Microsoft.WindowsAzure.MobileServices
 
 		public Task InsertAsync (T instance)
 		{
+			if (MobileServiceClient.Offline)
+				return Task.FromException (new HttpRequestException ("The service can't be reached"));
 			items.Add (instance);
 			return Task.CompletedTask;
 		}
@@ -66,6 +72,8 @@ namespace Microsoft.WindowsAzure.MobileServices
 
 		public Task<List<T>> ToListAsync ()
 		{
+			if (MobileServiceClient.Offline)
+				return Task.FromException<List<T>> (new HttpRequestException ("The service can't be reached"));
 			return Task.FromResult (items.ToList ());
 		}
 	}

@@ -101,7 +101,7 @@ namespace LongDriveiOS.Tests
 		}
 
 		[Fact]
-		public void AFailedLookupEnablesTheTappedButtonAgain ()
+		public void AFailedLookupOrInsertEnablesTheTappedButtonAgain ()
 		{
 			var screen = LastScreen (RunSignedIn ("location off", "tap Your Drive"));
 			Assert.Contains ("[Your Drive]", screen);
@@ -111,6 +111,12 @@ namespace LongDriveiOS.Tests
 			Assert.Contains ("[Your Second Shot]", LastScreen (output));
 			Assert.DoesNotContain ("alert:", output);
 			Assert.Empty (StoredDrives ());
+
+			// A failed insert is not confirmed, and the ball position can be sent again.
+			output = RunSignedIn ("location 51.5 -0.1", "tap Your Drive", "network off", "tap Your Second Shot", "network on", "tap Your Second Shot");
+			Assert.Contains ("[Your Second Shot]", Screens (output) [^2]);
+			Assert.Single (Regex.Matches (output, "alert: Drive"));
+			Assert.Single (StoredDrives ());
 		}
 
 		[Fact]

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
+using Microsoft.WindowsAzure.MobileServices;
 using MonoTouch.Foundation;
 using Xamarin.Geolocation;
 
@@ -32,6 +33,7 @@ namespace MonoTouch.UIKit
 			var mainLoop = new MainLoop ();
 			SynchronizationContext.SetSynchronizationContext (mainLoop);
 			Geolocator.Current = null;
+			MobileServiceClient.Offline = false;
 			SharedApplication = new UIApplication { Delegate = (UIApplicationDelegate)Activator.CreateInstance (type) };
 			// The app's folder stands for the app bundle, where it finds its images.
 			Directory.SetCurrentDirectory (Path.GetDirectoryName (type.Assembly.Location));
@@ -62,6 +64,8 @@ namespace MonoTouch.UIKit
 					Latitude = double.Parse (degrees [0], CultureInfo.InvariantCulture),
 					Longitude = double.Parse (degrees [1], CultureInfo.InvariantCulture)
 				};
+			} else if (words [0] == "network") {
+				MobileServiceClient.Offline = rest == "off";
 			} else if (words [0] == "push") {
 				var payload = new NSDictionary ();
 				if (rest != "")
