@@ -83,8 +83,8 @@ namespace LongDriveiOS
 				// Repopulate table.
 				TableView.ReloadData ();
 
-			} catch (Exception ecp) {
-				Console.WriteLine (ecp.Message);
+			} catch (Exception ex) {
+				Console.WriteLine (ex.Message);
 			}
 		}
 
@@ -126,13 +126,13 @@ namespace LongDriveiOS
 
 			// Populate the cell with the data.
 			// Need to convert metres to yards. These values are stored as metres in the Azure Mobile Service.
-			int temp = Convert.ToInt32 (listedDrives [indexPath.Row].Distance * 1.09);
-			cell.TextLabel.Text = String.Format ("{0:D} yards", temp);
+			int yards = Convert.ToInt32 (listedDrives [indexPath.Row].Distance * 1.09);
+			cell.TextLabel.Text = String.Format ("{0:D} yards", yards);
 
-			var tempDate1 = listedDrives [indexPath.Row].StartingTime.ToShortDateString ();
-			var tempDate2 = listedDrives [indexPath.Row].StartingTime.ToShortTimeString ();
+			var date = listedDrives [indexPath.Row].StartingTime.ToShortDateString ();
+			var time = listedDrives [indexPath.Row].StartingTime.ToShortTimeString ();
 
-			cell.DetailTextLabel.Text = String.Format ("{0} {1}", tempDate1, tempDate2);
+			cell.DetailTextLabel.Text = String.Format ("{0} {1}", date, time);
 
 			return cell;
 		}
